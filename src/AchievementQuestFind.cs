@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class AchievementQuestFind : MonoBehaviour
+{
+    public AchievementController achievementController;
+	public AchievementQuestFind()
+	{
+	}
+
+    /// <summary>
+    /// Only colliders tagged "Player" report the find.
+    /// </summary>
+    private void OnTriggerEnter(Collider trigger)
+    {
+        if (trigger.tag == "Player")
+        {
+            achievementController.CheckFindObject(this.gameObject);
+        }
+    }
+}

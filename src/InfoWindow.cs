@@ -1,0 +1,10 @@
+using UnityEngine;
+
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds no behaviour.
+/// </summary>
+public class InfoWindow : MonoBehaviour {
+
+}

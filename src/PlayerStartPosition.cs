@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class PlayerStartPosition : MonoBehaviour
+{
+    public Transform startPosition;
+    public int levelNumber;
+    GameObject player;
+    // Use this for initialization
+    void Start()
+    {
+        if (StaticData.MissionLevel == levelNumber)
+        {
+            player = GameObject.Find("Player");
+            player.transform.position = startPosition.position;
+            player.transform.rotation = startPosition.rotation;
+        }
+    }
+}

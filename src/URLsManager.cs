@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class URLsManager : MonoBehaviour
+{
+    public static URLsManager instance = null;
+
+    public string gameURL;
+    public string freeGamesURL;
+
+    /// <summary>
+    /// Keeps the first instance across scene loads and destroys any later copies.
+    /// </summary>
+    void Awake()
+    {
+        if (instance == null)
+        {
+            DontDestroyOnLoad(gameObject);
+            instance = this;
+        }
+        else if (instance != this)
+        {
+            Destroy(gameObject);
+        }
+    }
+
+    public void OpenGameURL()
+    {
+        Debug.Log("GameURL");
+        Application.OpenURL(gameURL);
+    }
+
+    public void OpenFreeGamesURL()
+    {
+        Debug.Log("FreeGamesURL");
+        Application.OpenURL(freeGamesURL);
+    }
+
+}
