@@ -45,6 +45,16 @@ public class StaticData
         get { return 30; }
     }
 
+    /// <summary>
+    /// Stat level cap: UpgradeBox shows MAX there; the price table reaches it.
+    /// </summary>
+    public const int MAX_STATS_LEVEL = 10;
+
+    /// <summary>
+    /// Player level from which UpgradeBox shows the crit icon unlocked.
+    /// </summary>
+    public const int PLAYER_LEVEL_SPECIAL_CRIT = 5;
+
     public static Dictionary<StatType, int> StatLevels;
     public static Dictionary<StatType, int[]> StatUpgradePrices;
     public static Dictionary<string, AudioClip> Audio;
@@ -295,8 +305,8 @@ public class AllyInfo
     }
 
     /// <summary>
-    /// Counts the thresholds at or below PlayerLevel, so level 20 gives 2. Once all thresholds are
-    /// passed the loop finds none, and 0 is returned.
+    /// Counts the thresholds at or below PlayerLevel, so level 20 gives 2; past the last threshold
+    /// it is the number of thresholds.
     /// </summary>
     public int ChildCapacity
     {
@@ -307,7 +317,7 @@ public class AllyInfo
                 if (levels_to_child[i] > StaticData.PlayerLevel)
                     return i;
             }
-            return 0;
+            return levels_to_child.Length;
         }
     }
 
@@ -320,7 +330,7 @@ public class AllyInfo
                 if (levels_to_ally[i] > StaticData.PlayerLevel)
                     return i;
             }
-            return 0;
+            return levels_to_ally.Length;
         }
     }
 
