@@ -390,3 +390,63 @@ public class AchievementController : MonoBehaviour
 
 
 }
+
+/// <summary>
+/// One achievement's row in the achievements panel. Its own button collects the reward once; the
+/// collected flag is kept where AchievementController.Init reads it back (name + "bool").
+/// </summary>
+public class AchievementAttribute : MonoBehaviour
+{
+    public int CountMoney;
+    public Text NameAchievement;
+    public Text TextAchievement;
+    public Text Progress;
+    public Button RewardButton;
+
+    /// <summary>
+    /// First run: the row shows its progress and its button.
+    /// </summary>
+    public void Init()
+    {
+        Progress.gameObject.SetActive(true);
+        RewardButton.gameObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// Not yet earned: nothing to collect.
+    /// </summary>
+    public void NoActive()
+    {
+        RewardButton.gameObject.SetActive(true);
+        RewardButton.interactable = false;
+    }
+
+    /// <summary>
+    /// Earned: the reward waits on the button.
+    /// </summary>
+    public void Active()
+    {
+        RewardButton.gameObject.SetActive(true);
+        RewardButton.interactable = true;
+    }
+
+    /// <summary>
+    /// Collected: the button is gone.
+    /// </summary>
+    public void GetReward()
+    {
+        RewardButton.interactable = false;
+        RewardButton.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// The row's button, wired in the scene.
+    /// </summary>
+    public void CollectReward()
+    {
+        StaticData.AddGold(CountMoney);
+        PlayerPrefs.SetInt(NameAchievement.text + "bool", 1);
+        PlayerPrefs.Save();
+        GetReward();
+    }
+}

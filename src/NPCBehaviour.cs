@@ -124,7 +124,7 @@ public class NPCBehaviour : Food , IInterractable {
     }
 
     public override InterractableType interractale_type { get { 
-            return enable_to_eat ? InterractableType.Eat : InterractableType.Ignore;
+            return enable_to_eat ? InterractableType.Food : InterractableType.Enemy;
         }
     }
 

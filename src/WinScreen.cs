@@ -24,7 +24,7 @@ public class WinScreen : MonoBehaviour
     {
         Debug.Log("====> WinScreen.Show");
 
-        MainConroller.Instance.ZjzPause();
+        MainConroller.Instance.EvlalioPause();
 
 
         // Next level is hidden on the final mission.

@@ -1,0 +1,4 @@
+public enum FoodType
+{
+    WaterSingle, WaterEndless, FoodSingle, FoodEndless
+}
