@@ -19,6 +19,8 @@ namespace Example
         public Host(string scene = "menu")
         {
             Engine.Reset();
+            CrossPlatformInputManager.SetAxis("Horizontal", 0);
+            CrossPlatformInputManager.SetAxis("Vertical", 0);
             Engine.RegisterScene("menu", MenuScene.Build);
             Engine.RegisterScene("game", GameScene.Build);
             Engine.LoadScene(scene);
