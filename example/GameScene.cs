@@ -119,7 +119,8 @@ namespace Example
         /// </summary>
         static MonoPull Pool()
         {
-            var pull = Add<MonoPull>(Obj("Pull"), p => p.key = "Rat");
+            // Out of the way: only the copies it hands out come into the world.
+            var pull = Add<MonoPull>(Obj("Pull", null, new Vector3(0, -500, 0)), p => p.key = "Rat");
             var popups = Obj("Popup", pull.transform);
             var popup = Obj("Popup", popups.transform, active: false);
             Add<MeshRenderer>(popup);

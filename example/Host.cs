@@ -102,14 +102,16 @@ namespace Example
         static GameObject Player() => Engine.AllObjects().FirstOrDefault(go => go.activeInHierarchy && go.CompareTag("Player"));
 
         /// <summary>
-        /// Sets the player down at the active object whose name is or begins with name.
+        /// Sets the player down at the active object whose name is or begins with name, the
+        /// nearest one when there are several.
         /// </summary>
         static void GoTo(string name, TextWriter output)
         {
-            var active = Engine.AllObjects().Where(go => go.activeInHierarchy).ToList();
-            var target = active.FirstOrDefault(go => go.name == name) ?? active.FirstOrDefault(go => go.name.StartsWith(name, StringComparison.Ordinal));
             var player = Player();
-            if (target == null || player == null)
+            var target = player == null ? null : Engine.AllObjects()
+                .Where(go => go.activeInHierarchy && go != player && go.name.StartsWith(name, StringComparison.Ordinal))
+                .OrderBy(go => (go.transform.position - player.transform.position).sqrMagnitude).FirstOrDefault();
+            if (target == null)
             {
                 output.WriteLine("no active object " + name);
                 return;
