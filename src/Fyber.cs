@@ -134,15 +134,14 @@ public class MIBEVO_Show : MonoBehaviour {
 	/// Request the display of an interstitial ad to be presented in the application.
 	/// </summary>
 	public void ShowNow() {
+		// Restarts the countdown at timer, 240 seconds by default.
+		if (show_on_timer)
+			timer_val = timer;
+
 		if (Debug.isDebugBuild) {
 			ShowFakeAd("Interstitial");
 			return;
 		}
-
-		// Restarts the countdown at timer, 240 seconds by default; debug builds return above
-		// before reaching this.
-		if (show_on_timer)
-			timer_val = timer;
 	}
 	
 	/// <summary>
