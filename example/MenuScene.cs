@@ -69,7 +69,12 @@ namespace Example
 
             var bannerCanvas = Add<Canvas>(Ui("Banner canvas", null)).transform;
             var banner = Button("Banner", bannerCanvas);
-            var promo = Add<CrossPromoBanner>(banner.gameObject, c => c.uiBannerImg = banner.GetComponent<Image>());
+            var promo = Add<CrossPromoBanner>(banner.gameObject, c =>
+            {
+                c.uiBannerImg = banner.GetComponent<Image>();
+                c.showOnStart = true;
+                c.bannerServerURL = System.Environment.GetEnvironmentVariable("BANNER_SERVER") ?? "";
+            });
             banner.onClick.AddListener(promo.BtnBanner);
 
             RewardWheel(canvas);

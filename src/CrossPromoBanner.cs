@@ -59,6 +59,7 @@ public class CrossPromoBanner : MonoBehaviour
 	public void Show()
 	{
 		Debug.Log("====> CrossPromoBanner.Show");
+		StartCoroutine(ShowBanner());
 	}
 
 	IEnumerator ShowBanner()

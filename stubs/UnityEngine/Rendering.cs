@@ -149,14 +149,14 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A download, waited for by yielding it.
+    /// A download, waited for by yielding it; one that fails, a bad address too, gives no bytes.
     /// </summary>
     public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task<byte[]> download;
 
-        public WWW(string url) { download = client.GetByteArrayAsync(url); }
+        public WWW(string url) { download = Task.Run(() => client.GetByteArrayAsync(url)); }
 
         public override bool keepWaiting => !download.IsCompleted;
 
