@@ -381,6 +381,7 @@ namespace UnityEngine
         public static void Frame()
         {
             frameCount++;
+            Debug.drawnLines.Clear();
             Time.Advance(FrameTime);
             CallStarts();
 
