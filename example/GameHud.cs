@@ -107,8 +107,8 @@ namespace Example
             Tutorial(hud);
             var debug = Ui("Debug", hud);
             var test = Add<TestUI>(debug);
-            Button("Level up", debug.transform, test.GetLvl);
-            Button("Add gold", debug.transform, test.GetGold);
+            Button("Level up", debug.transform, test.GetLvl, player.Gain);
+            Button("Add gold", debug.transform, test.GetGold, hud.Find("Upgrades").GetComponent<UpgradeBox>().Show);
             Button("Win", debug.transform, test.Win);
             Button("Clear data", debug.transform, test.ClearData);
             Button("Refill", debug.transform, test.RefreshPlayer);

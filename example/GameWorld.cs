@@ -98,6 +98,7 @@ namespace Example
             aux.special_names = Enumerable.Range(0, 31).Select(i => "Mission " + i).ToArray();
             var debug = main.gold.transform.parent.Find("Debug");
             Button("Aux zone 1", debug, () => aux.SetMission(1));
+            Button("Use barrel", debug, barrel.GetComponent<water_barrel>().Use);
 
             var log = Ui("Video log", main.gold.transform.parent);
             for (int i = 1; i <= 6; i++)
