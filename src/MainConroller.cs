@@ -142,6 +142,7 @@ public class MainConroller : MonoBehaviour {
 
         spawnAnt.Init();
         spawnAnt.OnDeath += RewardForKill;
+        player.OnGrap += RewardForGrab;
 
         player.Init();
 

@@ -250,6 +250,7 @@ public event Action<NPCBehaviour> OnAttackEnemy;
             Debug.Log("Взял: " + Grab.name);
             btn_eat_image.gameObject.SetActive(false);
             if (OnTimeGrap != null) OnTimeGrap(Grab);
+            if (OnGrap != null) OnGrap(Grab);
             Grab.isGrap = true;
         }
         else Exempt();
