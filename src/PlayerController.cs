@@ -575,7 +575,7 @@ public event Action<NPCBehaviour> OnAttackEnemy;
         while (true)
         {
             yield return w8;
-            if (StaticData.GetStatValue(StatType.hunger) >= 50)
+            if (stats.GetCurrentValue(StatType.hunger) >= 50)
             {
                 // Integer division gives 1 HP per second for each full 100 of the health stat. A
                 // health stat below 100 regenerates nothing, and 250 regenerates 2 per second.
