@@ -309,7 +309,7 @@ public class TaskController : MonoBehaviour
 				}
 			}
 
-			if (MainConroller.Instance.player.Grab != null)			{
+			if (MainConroller.Instance.player.grabing)			{
 
 				Debug.Log("Ваууууу");
 			    correct_zone = true;
