@@ -36,7 +36,7 @@ namespace Example
                 Mission("Carry a live deer into the clearing", TaskAction.Grap, "Deer", 1, "Clearing", 8),
                 Mission("Carry berries into the den", TaskAction.GrapEat, "Berry", 1, "Den", 6),
                 Mission("Hunt a deer with your herd", TaskAction.Kill, "Deer", 1),
-                Mission("Sleep in your den", TaskAction.Sleep, "", 0),
+                Mission("Sleep in your den", TaskAction.Sleep, "", 1),
                 Mission("Carry a deer for a minute", TaskAction.TimeGrap, "Deer", 1),
                 Mission("Hunt 3 wolves with your herd", TaskAction.Kill, "Wolf", 3),
                 Mission("Lead the lost cub to its mother", TaskAction.Save, "Cub", 1, "Mother"),
