@@ -355,9 +355,7 @@ public class AchievementController : MonoBehaviour
                 item.task_keys_values.value = MAX - StaticData.PlayerLevel;
                 item.achievementAttribute.Progress.text = StaticData.PlayerLevel.ToString() + "/" + MAX.ToString();
 
-                // Only an exact match completes it; a level past the goal makes value negative and
-                // it never completes.
-                if (item.task_keys_values.value == 0)
+                if (item.task_keys_values.value <= 0)
                 {
                     item.isActive = true;
                     PlayerPrefs.SetInt(item.name + "boolActive", item.isActive ? 1 : 0);

@@ -660,6 +660,7 @@ public event Action<NPCBehaviour> OnAttackEnemy;
         playerMotionAudioSource.mute = true;
         step_snd.mute = true;
         MainConroller.Instance.dead_screen.SetActive(true);
+        MainConroller.Instance.achievement_controller.CheckCountDead();
         MainConroller.Instance.Pause();
         MIBEVO_Show.Instance.ShowNow();
     }
