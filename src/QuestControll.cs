@@ -68,8 +68,8 @@ public class QuestControll : MonoBehaviour
             return;
         if (OnComplete != null)
         {
-            OnComplete(this);
             isComleted = true;
+            OnComplete(this);
         }
 
     }
