@@ -124,6 +124,7 @@ public class AchievementController : MonoBehaviour
                     // For levels, value becomes the levels still needed: goal 10 at level 4 leaves
                     // 6.
                     item.task_keys_values.value -= StaticData.PlayerLevel;
+                    PlayerPrefs.SetInt(item.name + "value", item.task_keys_values.value);
                 }
 
                 if (item.achievementType == AchievementType.Find ||
