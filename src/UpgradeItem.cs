@@ -24,5 +24,6 @@ public class UpgradeItem : MonoBehaviour
 			UpgradeText.text = "+" + value.ToString();
         }
         price_label.text = price.ToString();
+        slider.value = percentage;
     }
 }
