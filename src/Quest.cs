@@ -35,9 +35,7 @@ public class Quest
     public Quest(Quest other)
     {
         action_req = other.action_req;
-        // Shares the same QuestKeyValuePair instance rather than copying it, so decrementing value
-        // on the copy also changes the template in QuestsList.
-        quest_key_value = other.quest_key_value;
+        quest_key_value = new QuestKeyValuePair(other.quest_key_value);
         point = other.point;
         takePoint = other.takePoint;
         radius = other.radius;
