@@ -124,6 +124,7 @@ public class AchievementController : MonoBehaviour
                     // For levels, value becomes the levels still needed: goal 10 at level 4 leaves
                     // 6.
                     item.task_keys_values.value -= StaticData.PlayerLevel;
+                    PlayerPrefs.SetInt(item.name + "value", item.task_keys_values.value);
                 }
 
                 if (item.achievementType == AchievementType.Find ||
@@ -355,9 +356,7 @@ public class AchievementController : MonoBehaviour
                 item.task_keys_values.value = MAX - StaticData.PlayerLevel;
                 item.achievementAttribute.Progress.text = StaticData.PlayerLevel.ToString() + "/" + MAX.ToString();
 
-                // Only an exact match completes it; a level past the goal makes value negative and
-                // it never completes.
-                if (item.task_keys_values.value == 0)
+                if (item.task_keys_values.value <= 0)
                 {
                     item.isActive = true;
                     PlayerPrefs.SetInt(item.name + "boolActive", item.isActive ? 1 : 0);
