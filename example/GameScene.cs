@@ -205,7 +205,7 @@ namespace Example
                 Add<SphereCollider>(search, s => { s.isTrigger = true; s.radius = 3; s.center = new Vector3(0, 1, 0); });
                 p.inter_serch = Add<InterractableSercher>(search);
                 var cam = Obj("Camera", go.transform, new Vector3(0, 5, -8));
-                p.camera = Add<Camera>(cam);
+                p.camera = Add<Camera>(cam, c => c.targetTexture = new RenderTexture { name = "View" });
                 Add<CullDistances>(cam, c => c.distances = Enumerable.Repeat(150f, 32).ToArray());
                 Add<ColorCorrectionEffect>(cam, e => { e.shader = Shader.Find("Hidden/Grayscale Effect"); e.textureRamp = new Texture2D(256, 1); });
                 Add<EdgeDetectEffect>(cam, e => e.shader = Shader.Find("Hidden/Edge Detect X"));

@@ -102,14 +102,14 @@ namespace Example
         static GameObject Player() => Engine.AllObjects().FirstOrDefault(go => go.activeInHierarchy && go.CompareTag("Player"));
 
         /// <summary>
-        /// Sets the player down at the active object whose name is or begins with name, the
-        /// nearest one when there are several.
+        /// Sets the player down at the active world object (not a UI element) whose name is or
+        /// begins with name, the nearest one when there are several.
         /// </summary>
         static void GoTo(string name, TextWriter output)
         {
             var player = Player();
             var target = player == null ? null : Engine.AllObjects()
-                .Where(go => go.activeInHierarchy && go != player && go.name.StartsWith(name, StringComparison.Ordinal))
+                .Where(go => go.activeInHierarchy && go != player && !(go.transform is RectTransform) && go.name.StartsWith(name, StringComparison.Ordinal))
                 .OrderBy(go => (go.transform.position - player.transform.position).sqrMagnitude).FirstOrDefault();
             if (target == null)
             {

@@ -33,7 +33,7 @@ namespace Tests
         {
             play.Do("goto Quest giver", "wait 0.2");
             while (!play.Line("text Offer").Contains(description))
-                play.Do("click Cancel", "goto Rate", "wait 0.2", "goto Quest giver", "wait 0.2");
+                play.Do("click Cancel", "goto Main", "wait 0.2", "goto Quest giver", "wait 0.2");
         }
 
         // ---- G10 allies ----
@@ -125,7 +125,7 @@ namespace Tests
             Assert.Null(play.Line("text Offer"));
             Assert.Equal(1, Time.timeScale);
 
-            play.Do("goto Rate", "wait 0.2");
+            play.Do("goto Main", "wait 0.2");
             Offer(play, "Hunt 2 rats");
             play.Do("click Accept", "wait 0.1");
             Assert.Equal(1, Time.timeScale);
@@ -155,7 +155,7 @@ namespace Tests
             play.Do("goto Hill", "wait 2");
             Assert.Equal("text Reward: 70", play.Line("text Reward"));
             Assert.Null(play.Line("text Quest text"));
-            play.Do("click Continue", "goto Rate", "wait 0.5", "goto Hill", "wait 2");
+            play.Do("click Continue", "goto Main", "wait 0.5", "goto Hill", "wait 2");
             Assert.Equal(270, StaticData.GoldCurrent);
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -196,16 +195,13 @@ namespace Tests
             play.Do("goto Camp", "wait 0.1");
             Assert.Equal(player.Find("CameraTarget").position, camera.transform.position);
 
-            Material Of(ImageEffectBase e) => (Material)typeof(ImageEffectBase).GetProperty("material", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(e);
             var ramp = camera.GetComponent<ColorCorrectionEffect>();
             var edge = camera.GetComponent<EdgeDetectEffect>();
-            Assert.Same(ramp.textureRamp, Of(ramp).GetTexture("_RampTex"));
-            Assert.Equal(0.04f, Of(edge).GetFloat("_Treshold"), 5);
-            var target = (RenderTexture)typeof(Camera).GetField("target", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(camera);
-            Assert.Same(Of(edge), target.lastBlitMaterial);
+            var target = camera.targetTexture;
+            Assert.Equal(0.04f, target.lastBlitMaterial.GetFloat("_Treshold"), 5);
             edge.enabled = false;
             play.Do("wait 0.1");
-            Assert.Same(Of(ramp), target.lastBlitMaterial);
+            Assert.Same(ramp.textureRamp, target.lastBlitMaterial.GetTexture("_RampTex"));
         }
 
         [Fact]

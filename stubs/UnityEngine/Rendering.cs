@@ -11,13 +11,15 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float[] layerCullDistances = new float[32];
-        readonly RenderTexture source = new RenderTexture(), target = new RenderTexture();
+        // Null renders to the screen.
+        public RenderTexture targetTexture;
+        readonly RenderTexture source = new RenderTexture(), screen = new RenderTexture();
 
         internal void Render()
         {
             if (!enabled) return;
             foreach (var mb in GetComponents<MonoBehaviour>())
-                if (mb.enabled) Engine.Call(mb, "OnRenderImage", new object[] { source, target }, false);
+                if (mb.enabled) Engine.Call(mb, "OnRenderImage", new object[] { source, targetTexture ?? screen }, false);
         }
     }
 
