@@ -227,8 +227,6 @@ namespace UnityEngine
                 Engine.EnabledChanged(this);
             }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && owner.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
