@@ -14,7 +14,7 @@ namespace Tests
     /// </summary>
     public class MissionsTests
     {
-        static HashSet<string> Lines(Play play) => play.Screen().Split('\n').Select(l => l.TrimEnd('\r')).ToHashSet();
+        static HashSet<string> Lines(Play play) => play.Lines().ToHashSet();
 
         /// <summary>
         /// A run with every level open, on mission n, started from the menu as a player would.

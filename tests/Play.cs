@@ -65,9 +65,14 @@ namespace Tests
         public string Screen() => Do("show");
 
         /// <summary>
+        /// The screen's lines.
+        /// </summary>
+        public string[] Lines() => Screen().Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+
+        /// <summary>
         /// The line of the screen that starts with the given words.
         /// </summary>
-        public string Line(string start) => Screen().Split('\n').Select(l => l.TrimEnd('\r')).FirstOrDefault(l => l.StartsWith(start));
+        public string Line(string start) => Lines().FirstOrDefault(l => l.StartsWith(start));
 
         public static T Find<T>(string name) where T : Component =>
             Engine.AllObjects().Where(g => g.name == name).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);

@@ -44,8 +44,8 @@ namespace Tests
             Assert.True(done());
         }
 
-        static bool Shows(Play play, string line) => play.Screen().Split('\n').Any(l => l.TrimEnd('\r') == line);
-        static bool Lists(Play play, string start) => play.Screen().Split('\n').Any(l => l.StartsWith(start));
+        static bool Shows(Play play, string line) => play.Lines().Contains(line);
+        static bool Lists(Play play, string start) => play.Lines().Any(l => l.StartsWith(start));
 
         const string Green = "RGBA(0.000, 1.000, 0.000, 1.000)", Red = "RGBA(1.000, 0.000, 0.000, 1.000)", Yellow = "RGBA(1.000, 0.922, 0.016, 1.000)";
 

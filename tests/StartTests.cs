@@ -32,7 +32,7 @@ namespace Tests
             foreach (var gauge in new[] { "Health", "Hunger", "Energy" })
                 Assert.StartsWith($"image {gauge}: gauge, fill 1.00", play.Line($"image {gauge}:"));
             play.Do("wait 2");
-            var blips = play.Screen().Split('\n').Where(l => l.StartsWith("image Friend") || l.StartsWith("image Enemy") || l.StartsWith("image Neutral"));
+            var blips = play.Lines().Where(l => l.StartsWith("image Friend") || l.StartsWith("image Enemy") || l.StartsWith("image Neutral"));
             Assert.Contains(blips, l => !l.Contains(", 0.000)"));
         }
     }

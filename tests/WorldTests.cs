@@ -41,7 +41,7 @@ namespace Tests
             play.Do("goto " + ant.name, "wait 0.1", "click Attack", "wait 0.1");
             Assert.True(ant.Dead);
             Assert.Equal("text Gold: 205", play.Line("text Gold"));
-            Assert.Contains(play.Screen().Replace("\r", "").Split('\n'), l => l.StartsWith("text Popup") && l.EndsWith(": +5"));
+            Assert.Contains(play.Lines(), l => l.StartsWith("text Popup") && l.EndsWith(": +5"));
 
             // Far from them, the same three come back around the player, the dead one alive again.
             play.Do("goto Mother 7", "wait 4");
