@@ -360,7 +360,7 @@ public event Action<NPCBehaviour> OnAttackEnemy;
                 btn_ally_image.sprite = ally_spr;
                 btn_ally_image.gameObject.SetActive(true);
             }
-            else if (ally_info_popup_enable)
+            else if (ally_info_popup_enable && StaticData.ally_info.AllyCapacity < StaticData.ally_info.levels_to_ally.Length)
             {
                 MainConroller.Instance.popup.Show(string.Format("You must be at lest level {0} to get a new ally", StaticData.ally_info.NextAllyLevel));
                 // The coroutine blocks this popup for ally_info_popup_delay seconds, so staying in
@@ -375,7 +375,7 @@ public event Action<NPCBehaviour> OnAttackEnemy;
                 btn_ally_image.sprite = baby_spr;
                 btn_ally_image.gameObject.SetActive(true);
             }
-            else if (ally_info_popup_enable)
+            else if (ally_info_popup_enable && StaticData.ally_info.ChildCapacity < StaticData.ally_info.levels_to_child.Length)
             {
                 // On mission level 11 the breeding popup is not shown.
                 if (StaticData.MissionLevel == 11) return;

@@ -345,7 +345,7 @@ public class AllyInfo
     }
 
     /// <summary>
-    /// Throws when every threshold is passed, because the index equals the array length.
+    /// The next threshold to reach; AllyFound reads it only while one is left.
     /// </summary>
     public int NextAllyLevel
     {

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -92,6 +93,33 @@ namespace Tests
             play.Start("game");
             Assert.NotNull(Play.Find<Ally>("Child"));
             Assert.Equal(1, StaticData.ally_info.ChildCount);
+        }
+
+        [Fact]
+        public void FullHerdNextToAnAllyShowsNoOfferAndThrowsNothing()
+        {
+            using var play = new Play("game");
+            var error = System.Console.Error;
+            var log = new StringWriter();
+            System.Console.SetError(log);
+            try
+            {
+                StaticData.PlayerLevel = 9;
+                StaticData.ally_info.AllyCount = 4;
+                play.Do("wait 0.5", "goto Ally 1", "wait 1");
+                Assert.Null(play.Line("image Ally:"));
+                Assert.DoesNotContain("You must", play.Screen());
+
+                StaticData.PlayerLevel = 30;
+                StaticData.ally_info.ChildCount = 3;
+                PlayerPrefs.SetString("TamedAllies", "0,1,2,3");
+                play.Start("game");
+                play.Do("wait 0.5", "goto Ally 4", "wait 1");
+                Assert.True(Play.Find<Ally>("Ally 4").ally);
+                Assert.DoesNotContain("You must", play.Screen());
+            }
+            finally { System.Console.SetError(error); }
+            Assert.DoesNotContain("Exception", log.ToString());
         }
 
         [Fact]
