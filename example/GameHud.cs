@@ -104,7 +104,7 @@ namespace Example
             });
 
             Upgrades(hud);
-            Tutorial(hud);
+            Tutorial(hud, pauseMenu);
             var debug = Ui("Debug", hud);
             var test = Add<TestUI>(debug);
             Button("Level up", debug.transform, test.GetLvl, player.Gain);
@@ -174,20 +174,23 @@ namespace Example
             });
         }
 
-        static void Tutorial(Transform hud)
+        /// <summary>
+        /// The tutorial overlay; its window is the pause menu, which the last tap closes as play resumes.
+        /// </summary>
+        static void Tutorial(Transform hud, GameObject pauseMenu)
         {
             var go = Ui("Tutorial", hud, active: false);
             var tutorial = Add<TutorialController>(go, c =>
             {
-                c.window = (RectTransform)Ui("Tutorial window", go.transform).transform;
-                c.popup = (RectTransform)Ui("Tutorial popup", c.window).transform;
+                c.window = (RectTransform)pauseMenu.transform;
+                c.popup = (RectTransform)Ui("Tutorial popup", go.transform).transform;
                 c.message = Label("Tutorial message", c.popup);
-                c.arrow = (RectTransform)Image("Tutorial arrow", c.window, Sprite("arrow")).transform;
-                c.whale_menu = (RectTransform)Ui("Map tab", c.window).transform;
-                c.upgrages = (RectTransform)Ui("Upgrades tab", c.window).transform;
+                c.arrow = (RectTransform)Image("Tutorial arrow", go.transform, Sprite("arrow")).transform;
+                c.whale_menu = (RectTransform)Ui("Map tab", go.transform).transform;
+                c.upgrages = (RectTransform)Ui("Upgrades tab", go.transform).transform;
             });
             tutorial.clicker = Button("Tutorial tap", go.transform, tutorial.OnClick);
-            Button("Help", hud, tutorial.Show);
+            Add<DestroyIfLevelDoesntMatch>(Button("Help", hud, tutorial.Show).gameObject, d => d.levelNumber = 0);
         }
     }
 }

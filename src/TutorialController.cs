@@ -47,9 +47,8 @@ public class TutorialController : MonoBehaviour
 
     public void Show()
     {
-        // Steps are rebuilt on each Show, but step is not reset, so a second Show starts where the
-        // last one stopped.
         InitSteps();
+        step = 0;
         gameObject.SetActive(true);
         ShowStep();
     }

@@ -32,11 +32,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// The living creature of that kind nearest the player; only the spawner's when pooled.
+        /// The living creature of that kind nearest the player; only the spawner's when pooled. The
+        /// spawner makes one when there is none.
         /// </summary>
         static NPCBehaviour Nearest(string key, bool pooled = false) => Object.FindObjectsOfType<NPCBehaviour>()
             .Where(n => n.task_key[0] == key && !n.isDead && (!pooled || n.name.StartsWith(key + " ")))
-            .OrderBy(n => (n.transform.position - PlayerController.Instance.transform.position).sqrMagnitude).First();
+            .OrderBy(n => (n.transform.position - PlayerController.Instance.transform.position).sqrMagnitude)
+            .FirstOrDefault() ?? BotController.Instance.Spawn(key);
 
         static void Kill(Play play, string key)
         {
@@ -113,7 +115,9 @@ namespace Tests
             Assert.Contains("button 3 disabled", lines);
 
             // A second win of mission 1 opens nothing more.
-            play.Do("click 1", "wait 0.5", "click Help", "click Tutorial tap", "wait 1.6");
+            play.Do("click 1", "wait 0.5");
+            for (int i = 0; i < 3; i++) Kill(play, "Rat");
+            play.Do("wait 1.6");
             Assert.True(WinShown);
             play.Start("menu");
             play.Do("click Play");
@@ -352,8 +356,9 @@ namespace Tests
         }
 
         [Fact]
-        public void TutorialTapCompletesMissionZeroAndResumesPlay()
+        public void TutorialIsMissionZerosItsTapCompletesItAndHelpShowsItAgain()
         {
+            using (var other = Mission(1)) Assert.Null(other.Line("button Help"));
             using var play = Mission(0);
             play.Do("click Pause", "click Help");
             Assert.StartsWith("text Tutorial message: Tap map", play.Line("text Tutorial message"));
@@ -364,6 +369,14 @@ namespace Tests
             Assert.Equal(70, StaticData.ExpCurrent);
             play.Do("wait 1.6");
             Assert.True(WinShown);
+
+            var error = Console.Error;
+            var log = new StringWriter();
+            Console.SetError(log);
+            try { play.Do("click Help"); }
+            finally { Console.SetError(error); }
+            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.StartsWith("text Tutorial message: Tap map", play.Line("text Tutorial message"));
         }
     }
 }
