@@ -38,7 +38,7 @@ namespace Example
                 Mission("Hunt a deer with your herd", TaskAction.Kill, "Deer", 1),
                 Mission("Sleep in your den", TaskAction.Sleep, "", 1),
                 Mission("Carry a deer for a minute", TaskAction.TimeGrap, "Deer", 1),
-                Mission("Hunt 3 wolves with your herd", TaskAction.Kill, "Wolf", 3),
+                Mission("Save your herd from 3 wolves", TaskAction.Save, "Wolf", 3),
                 Mission("Lead the lost cub to its mother", TaskAction.Save, "Cub", 1, "Mother"),
                 Mission("Defeat any 8 creatures with your herd", TaskAction.KillThemAll, "Wolf", 8),
                 Mission("Eat a deer", TaskAction.Eat, "Deer", 1),

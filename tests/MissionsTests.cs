@@ -180,13 +180,28 @@ namespace Tests
         }
 
         [Fact]
-        public void KillThemAllCountsEveryDeath()
+        public void KillThemAllCountsEveryDeathAndSaveItsCreaturesDeaths()
         {
-            using var play = Mission(6);
-            Kill(play, "Rat");
-            Kill(play, "Wolf");
-            Assert.Equal("text Mission progress: 2/5", Progress(play));
-            Assert.Equal("slider Mission slider: 0.40", play.Line("slider Mission slider"));
+            using (var play = Mission(6))
+            {
+                Kill(play, "Rat");
+                Kill(play, "Wolf");
+                Assert.Equal("text Mission progress: 2/5", Progress(play));
+                Assert.Equal("slider Mission slider: 0.40", play.Line("slider Mission slider"));
+            }
+            using (var play = Mission(14))
+            {
+                Assert.Equal("text Mission text: Save your herd from 3 wolves", play.Line("text Mission text"));
+                Kill(play, "Rat");
+                Assert.Equal("text Mission progress: 0/3", Progress(play));
+                for (int i = 1; i <= 3; i++)
+                {
+                    Kill(play, "Wolf");
+                    Assert.Equal($"text Mission progress: {i}/3", Progress(play));
+                }
+                play.Do("wait 1.6");
+                Assert.True(WinShown);
+            }
         }
 
         [Fact]
