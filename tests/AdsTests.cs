@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -17,19 +16,6 @@ namespace Tests
     /// </summary>
     public class AdsTests
     {
-        /// <summary>
-        /// What the action writes to standard output (or error), where OpenURL and the log go.
-        /// </summary>
-        static string Capture(Action action, bool error = false)
-        {
-            var old = error ? Console.Error : Console.Out;
-            var writer = new StringWriter();
-            if (error) Console.SetError(writer); else Console.SetOut(writer);
-            try { action(); }
-            finally { if (error) Console.SetError(old); else Console.SetOut(old); }
-            return writer.ToString();
-        }
-
         static string[] Opened(string output) =>
             output.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith("open ")).ToArray();
 
@@ -96,7 +82,7 @@ namespace Tests
         public void RateButtonAsksForTheRatingDialog()
         {
             using var play = new Play("game");
-            var log = Capture(() => play.Do("click Rate"), error: true);
+            var log = Play.Capture(() => play.Do("click Rate"), error: true);
             Assert.Contains("RateUsManager: rating dialog shown", log);
         }
 
@@ -180,7 +166,7 @@ namespace Tests
         public void EachLinkButtonOpensItsAddress()
         {
             using var play = new Play();
-            var opened = Opened(Capture(() => play.Do("click Game page", "click More games", "click Free games", "click Rate us",
+            var opened = Opened(Play.Capture(() => play.Do("click Game page", "click More games", "click Free games", "click Rate us",
                 "click Facebook", "click VK", "click Privacy")));
             Assert.Equal(new[]
             {
@@ -200,7 +186,7 @@ namespace Tests
             WithSetting("BUNDLE_IDENTIFIER", "com.wildanimals.lion", () =>
             {
                 using var play = new Play();
-                var opened = Opened(Capture(() => play.Do("click Free games", "click Rate us", "click Facebook", "click Privacy")));
+                var opened = Opened(Play.Capture(() => play.Do("click Free games", "click Rate us", "click Facebook", "click Privacy")));
                 Assert.Equal(new[]
                 {
                     "open market://search?q=pub:Wild+Animals+World",
@@ -212,9 +198,9 @@ namespace Tests
             WithSetting("BUNDLE_IDENTIFIER", "com.unknownfirm.game", () =>
             {
                 Play play = null;
-                var log = Capture(() => { play = new Play(); play.Do("wait 0.1"); }, error: true);
+                var log = Play.Capture(() => { play = new Play(); play.Do("wait 0.1"); }, error: true);
                 using var _ = play;
-                var opened = Opened(Capture(() => play.Do("click Privacy")));
+                var opened = Opened(Play.Capture(() => play.Do("click Privacy")));
                 Assert.Equal(new[] { "open " }, opened);
                 Assert.Contains("GMSocialButtons: Unknown account", log);
             });
@@ -252,7 +238,7 @@ namespace Tests
                 var banner = Play.Find<CrossPromoBanner>("Banner");
                 WaitFor(play, () => banner.uiBannerImg.sprite != null);
                 Assert.Equal(4, banner.uiBannerImg.sprite.texture.width);
-                Assert.Equal(new[] { "open market://details?id=com.other.game" }, Opened(Capture(() => play.Do("click Banner"))));
+                Assert.Equal(new[] { "open market://details?id=com.other.game" }, Opened(Play.Capture(() => play.Do("click Banner"))));
                 Assert.False(banner.GetComponentInParent<Canvas>().enabled);
             });
         }

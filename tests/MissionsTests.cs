@@ -337,14 +337,11 @@ namespace Tests
 
             using (var last = Mission(30))
             {
-                log = new StringWriter();
-                Console.SetError(log);
-                try { last.Do("click Win"); }
-                finally { Console.SetError(error); }
+                string output = Play.Capture(() => last.Do("click Win"), error: true);
                 Assert.True(WinShown);
                 Assert.False(Object.FindObjectOfType<MainConroller>().next.interactable);
                 Assert.Null(last.Line("button Next level"));
-                Assert.DoesNotContain("rating dialog shown", log.ToString());
+                Assert.DoesNotContain("rating dialog shown", output);
             }
         }
 
@@ -385,12 +382,7 @@ namespace Tests
             play.Do("wait 1.6");
             Assert.True(WinShown);
 
-            var error = Console.Error;
-            var log = new StringWriter();
-            Console.SetError(log);
-            try { play.Do("click Help"); }
-            finally { Console.SetError(error); }
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", Play.Capture(() => play.Do("click Help"), error: true));
             Assert.StartsWith("text Tutorial message: Tap map", play.Line("text Tutorial message"));
         }
     }

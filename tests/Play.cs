@@ -74,6 +74,19 @@ namespace Tests
         /// </summary>
         public string Line(string start) => Lines().FirstOrDefault(l => l.StartsWith(start));
 
+        /// <summary>
+        /// What the action writes to standard output (or error), where OpenURL and the log go.
+        /// </summary>
+        public static string Capture(Action action, bool error = false)
+        {
+            var old = error ? Console.Error : Console.Out;
+            var writer = new StringWriter();
+            if (error) Console.SetError(writer); else Console.SetOut(writer);
+            try { action(); }
+            finally { if (error) Console.SetError(old); else Console.SetOut(old); }
+            return writer.ToString();
+        }
+
         public static T Find<T>(string name) where T : Component =>
             Engine.AllObjects().Where(g => g.name == name).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
 

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -99,10 +98,7 @@ namespace Tests
         public void FullHerdNextToAnAllyShowsNoOfferAndThrowsNothing()
         {
             using var play = new Play("game");
-            var error = System.Console.Error;
-            var log = new StringWriter();
-            System.Console.SetError(log);
-            try
+            string log = Play.Capture(() =>
             {
                 StaticData.PlayerLevel = 9;
                 StaticData.ally_info.AllyCount = 4;
@@ -117,9 +113,8 @@ namespace Tests
                 play.Do("wait 0.5", "goto Ally 4", "wait 1");
                 Assert.True(Play.Find<Ally>("Ally 4").ally);
                 Assert.DoesNotContain("You must", play.Screen());
-            }
-            finally { System.Console.SetError(error); }
-            Assert.DoesNotContain("Exception", log.ToString());
+            }, error: true);
+            Assert.DoesNotContain("Exception", log);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -342,12 +341,7 @@ namespace Tests
         public void PoolAndMissionObjectMenusDoWhatTheySay()
         {
             using var play = new Play("game");
-            var log = new StringWriter();
-            var err = Console.Error;
-            Console.SetError(log);
-            try { play.Do("menu Pull PrintHash"); }
-            finally { Console.SetError(err); }
-            Assert.Contains("Key \"Ant\"", log.ToString());
+            Assert.Contains("Key \"Ant\"", Play.Capture(() => play.Do("menu Pull PrintHash"), error: true));
 
             play.Do("menu Pull Instatuate Here");
             Assert.Equal("Rat(Clone)", GameObject.Find("Spawned here").transform.GetChild(0).name);
