@@ -223,7 +223,7 @@ public event Action<NPCBehaviour> OnAttackEnemy;
     {
         if (!grabing)
         {
-            Grab = (NPCBehaviour)linked_ojects.FindLast(x => x.interractale_type == InterractableType.Enemy || x.interractale_type == InterractableType.Food);
+            Grab = (NPCBehaviour)linked_ojects.FindLast(x => x is NPCBehaviour && (x.interractale_type == InterractableType.Enemy || x.interractale_type == InterractableType.Food));
             if (Grab == null) return;
             if (!Grab.isWearable) return;
             // A living enemy can only be carried if it is material. Dead enemies and food can be

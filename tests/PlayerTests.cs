@@ -305,6 +305,7 @@ namespace Tests
         public void GrabTakesOnlyCorpsesAndMaterialCreatures()
         {
             using var play = Away();
+            Assert.DoesNotContain("Exception", Play.Capture(() => play.Do("goto Lake water", "wait 0.1", "click Grab"), error: true));
             var rat = Spawn(play, "Rat");
             play.Do("click Grab");
             Assert.False(rat.isGrap);
