@@ -52,7 +52,7 @@ namespace Example
                 Mission("Hunt 5 wolves with your herd", TaskAction.Kill, "Wolf", 5),
                 Mission("Take the lake shore", TaskAction.Take, "", 1, "Lake", 8, "Lake"),
                 Mission("Bring your herd to the den", TaskAction.Bring, "", 0, "Den", 6),
-                Mission("Eat 2 apples in the orchard", TaskAction.Eat, "Apple", 2, "Orchard"),
+                Mission("Eat 2 rats or apples in the orchard", TaskAction.Eat, "Rat", 2, "Orchard"),
                 Mission("Carry berries into the clearing", TaskAction.GrapEat, "Berry", 1, "Clearing", 8),
                 Mission("Hunt 6 wolves with your whole herd", TaskAction.Kill, "Wolf", 6),
             };

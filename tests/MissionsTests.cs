@@ -171,7 +171,8 @@ namespace Tests
             }
             using (var play = Mission(28))
             {
-                play.Do("goto Apple 1", "wait 0.2", "click Eat", "wait 0.2");
+                Kill(play, "Rat");
+                play.Do("click Eat", "wait 0.2");
                 Assert.Equal("text Mission progress: 1/2", Progress(play));
                 play.Do("goto Apple 3", "wait 0.2", "click Eat", "wait 1.6");
                 Assert.Equal("text Mission progress: 2/2", Progress(play));
