@@ -17,6 +17,7 @@ public class WinScreen : MonoBehaviour
     public Button DoubleReward;
 
     private int reward;
+    private bool doubled;
     private float money_anim_time = 1.0f;
 
     [ContextMenu("Show")]
@@ -35,6 +36,7 @@ public class WinScreen : MonoBehaviour
         Sounder.Instance.Play("event");
 
         this.reward = reward;
+        doubled = false;
 
         anim.Play("WinScreen");
 
@@ -53,12 +55,14 @@ public class WinScreen : MonoBehaviour
         StaticData.GoldCurrent += reward;
         StaticData.Save();
 		mainGold.text = StaticData.GoldCurrent.ToString();
+        doubled = true;
     }
 
     void Update()
     {
-        // Polled every frame so the button appears as soon as a rewarded video becomes available.
-        DoubleReward.gameObject.SetActive(MIBEVO_Show.IncentivizedAvailable);
+        // Polled every frame so the button appears as soon as a rewarded video becomes available,
+        // until the reward has been doubled once on this showing.
+        DoubleReward.gameObject.SetActive(!doubled && MIBEVO_Show.IncentivizedAvailable);
     }
 
     void OnEnable()
@@ -122,5 +126,6 @@ public class WinScreen : MonoBehaviour
         StaticData.GoldCurrent += reward;
         StaticData.Save();
         mainGold.text = StaticData.GoldCurrent.ToString();
+        doubled = true;
     }
 }

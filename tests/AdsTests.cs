@@ -76,6 +76,7 @@ namespace Tests
             Assert.Equal($"text Reward: {2 * reward}", play.Line("text Reward"));
             Assert.Equal($"text Gold: {200 + 2 * reward}", play.Line("text Gold"));
             Assert.Equal(200 + 2 * reward, PlayerPrefs.GetInt("GoldCurrent"));
+            Assert.Null(play.Line("button Double reward"));
         }
 
         [Fact]
