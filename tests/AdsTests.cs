@@ -119,6 +119,16 @@ namespace Tests
             Assert.NotNull(play.Line("text Wheel coins"));
             play.Do("click Close");
             Assert.Null(play.Line("text Wheel coins"));
+
+            // A spin cut off by disabling the wheel starts again and still ends in a result.
+            play.Do("click Wheel button", "click Spin", "wait 1");
+            var wheel = SpinWheel.instance;
+            wheel.gameObject.SetActive(false);
+            Assert.False(wheel.soundWheel.isPlaying);
+            wheel.gameObject.SetActive(true);
+            play.Do("wait 11");
+            Assert.Equal("button Close", play.Line("button Close"));
+            Assert.True(RewardSpinUIHandler.Instance.popupWin.activeSelf || RewardSpinUIHandler.Instance.popupLose.activeSelf);
         }
 
         [Fact]

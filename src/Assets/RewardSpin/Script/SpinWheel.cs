@@ -37,11 +37,18 @@ namespace Assets.RewardSpin.Script
         }
         void OnEnable()
         {
-            
+            // A spin cut off by disabling the wheel starts again, so it still ends in a reward.
+            if (spinning) {
+                spinning = false;
+                StartSpin();
+            }
         }
         void OnDisable()
         {
             StopAllCoroutines ();
+            if (soundWheel) {
+                soundWheel.Stop ();
+            }
         }
         
         void  Start ()
