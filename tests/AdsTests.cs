@@ -95,7 +95,8 @@ namespace Tests
             Time.timeScale = 0;
             play.Do("click Wheel button", "wait 0.1");
             Assert.Equal("text Wheel coins: 200", play.Line("text Wheel coins"));
-            play.Do("click Spin", "wait 4.5");
+            var log = Play.Capture(() => play.Do("click Spin", "wait 4.5"), error: true);
+            Assert.Single(log.Split('\n'), l => l.Contains("OnClickSpin"));
             Assert.Equal("button Close disabled", play.Line("button Close"));
             play.Do("wait 6");
             Assert.Equal("button Close", play.Line("button Close"));

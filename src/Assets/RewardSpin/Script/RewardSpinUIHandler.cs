@@ -58,12 +58,16 @@ namespace Assets.RewardSpin.Script
             moneyText.text = StaticData.GoldCurrent.ToString();
             
             if (spinWheelBtn) {
+                // Init runs on every enable and from RewardSpinScript too, so each listener is
+                // removed first to stay single.
+                spinWheelBtn.onClick.RemoveListener (InitSpin);
                 spinWheelBtn.onClick.AddListener (InitSpin);
                 // Disabled when no ad is ready; CheckAds enables it once one is.
                 spinWheelBtn.interactable = RewardSpinScript.instance.AdsAvailable;
             }
                 
             if (spinBtn) {
+                spinBtn.onClick.RemoveListener (OnClickSpin);
                 spinBtn.onClick.AddListener (OnClickSpin);
                 // Always enabled here, with no wait for an ad.
                 spinBtn.interactable = true;
