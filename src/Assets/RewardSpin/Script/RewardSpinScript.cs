@@ -58,13 +58,12 @@ namespace Assets.RewardSpin.Script
         void OnEnable ()
         {
         	Debug.Log("====> RewardSpinScript.OnEnable===转盘轮盘"+name);
-            AndroidJavaClass unityPlayer = new AndroidJavaClass("edu.Ka");
+            using AndroidJavaClass unityPlayer = new AndroidJavaClass("edu.Ka");
             unityPlayer.CallStatic("showKds","native",1);
             if (rewardSpinUIHandler != null) {
                 RewardSpinUIHandler.Instance = rewardSpinUIHandler;
+                rewardSpinUIHandler.Init();
             }
-
-            rewardSpinUIHandler.Init();
 
             // Запускаем слежение за видеорекламой
             StartCheckAds ();
@@ -87,7 +86,7 @@ namespace Assets.RewardSpin.Script
 
         IEnumerator CheckAds ()
         {
-            new WaitForSeconds (delayCheck);
+            yield return new WaitForSeconds (delayCheck);
 
             bool _available = false;
 

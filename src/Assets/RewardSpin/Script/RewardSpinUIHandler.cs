@@ -94,6 +94,7 @@ namespace Assets.RewardSpin.Script
 				AndroidJavaClass unityPlayer = new AndroidJavaClass("com.elderen.antsimulator.vivo.a");
 			    // A zero from b spins at once with no ad. Any other value shows a video ad.
 			    int val= unityPlayer.CallStatic<int>("b");            
+				unityPlayer.Dispose();
 				if (val==0)
 				{
 					ActivateSpin();
@@ -104,6 +105,7 @@ namespace Assets.RewardSpin.Script
 					// The third argument names ZjzActivateSpin, so renaming that method needs this
 					// string changed too.
 					unityPlayer.CallStatic("showKds", "video", 3,"RewardSpinPanel,ZjzActivateSpin,activatespin");
+					unityPlayer.Dispose();
 				}
         }
 
