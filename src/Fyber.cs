@@ -97,7 +97,7 @@ public class MIBEVO_Show : MonoBehaviour {
 	}
 
 	void OnEnable() {
-		if (show_on_first_run && !first_time_shown)
+		if (Instance == this && show_on_first_run && !first_time_shown)
 			ShowNow ();
 	}
 
