@@ -84,12 +84,13 @@ public class CrossPromoBanner : MonoBehaviour
 		if(www1.text != string.Empty)
 		{
 			Init(www1.text);
+			if(tempBase.Count == 0) yield break;
 
 			int randomNum = Random.Range(0,tempBase.Count);
 			WWW www = new WWW(tempBase[randomNum].img);
 			yield return www;
 
-			uiBannerImg.sprite = Sprite.Create(www.texture,new Rect(0,0,www.texture.width,www.texture.height),new Vector2(www.texture.width/2,www.texture.height/2));
+			uiBannerImg.sprite = Sprite.Create(www.texture,new Rect(0,0,www.texture.width,www.texture.height),new Vector2(0.5f,0.5f));
 			CanvasBanner.enabled = true;
 			bannerAppURL = tempBase[randomNum].GetUrl();
 		}
@@ -111,7 +112,7 @@ public class CrossPromoBanner : MonoBehaviour
 			if(s[i] != string.Empty)
 			{
 				string[] s2 = s[i].Split(';',',');
-				tempBase.Add(new CrossGame(s2[0],s2[1],s2.Length <= 2?string.Empty:s2[2]));
+				if(s2.Length > 1) tempBase.Add(new CrossGame(s2[0],s2[1],s2.Length <= 2?string.Empty:s2[2]));
 			}
 			
 		}
