@@ -334,7 +334,7 @@ public class MainConroller : MonoBehaviour {
 
 
         // Ad hook on the Android side; AndroidJavaClass only works on an Android device.
-        AndroidJavaClass jc = new AndroidJavaClass("edu.Ka");
+        using AndroidJavaClass jc = new AndroidJavaClass("edu.Ka");
         jc.CallStatic("showKds", "native", 4);
 
 
@@ -350,7 +350,7 @@ public class MainConroller : MonoBehaviour {
             FindObjectOfType<MobileControlRig>().ShowStick(true);
         }
         Time.timeScale = 1;
-        player.playerAirMotionAudioSource.mute = true;
+        player.playerAirMotionAudioSource.mute = false;
     }
 
     public void Restart() {
@@ -365,14 +365,14 @@ public class MainConroller : MonoBehaviour {
         Play(false);
         Loading.LoadLevel("menu");
 
-        AndroidJavaClass jc = new AndroidJavaClass("edu.Ka");
+        using AndroidJavaClass jc = new AndroidJavaClass("edu.Ka");
         jc.CallStatic("showKds", "native", 6);
     }
 
     public void NextLevel() {
         Debug.Log("====> MainConroller.NextLevel");
 
-        AndroidJavaClass jc = new AndroidJavaClass("edu.Ka");
+        using AndroidJavaClass jc = new AndroidJavaClass("edu.Ka");
         jc.CallStatic("showKds", "native", 6);
 
         Play(false);

@@ -233,7 +233,7 @@ public class MenuController : MonoBehaviour {
     public void PrewClick()
     {
         Debug.Log("====> MenuController.PrewClick");
-        AndroidJavaClass jc = new AndroidJavaClass("edu.Ka");
+        using AndroidJavaClass jc = new AndroidJavaClass("edu.Ka");
         jc.CallStatic("showKds", "native", 5);
     }
 }
