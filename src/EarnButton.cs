@@ -12,6 +12,11 @@ public class EarnButton : MonoBehaviour
         MIBEVO_Show.IncentivizedIncomplited += NoReward;
     }
 
+    void OnDestroy ()
+    {
+        MIBEVO_Show.IncentivizedIncomplited -= NoReward;
+    }
+
     void NoReward()
     {
         MIBEVO_Show.IncentivizedComplited -= GiveReward;

@@ -21,14 +21,13 @@ public class PopupInfo : MonoBehaviour
     IEnumerator cr_Show()
     {
         Color color = Color.white;
-        float _time = show_time;
+        float _time = flash_time;
         label.color = color;
         yield return new WaitForSeconds(show_time);
         while (_time > 0)
         {
             _time -= Time.deltaTime;
-            // Alpha is the remaining fraction of flash_time; when show_time exceeds flash_time,
-            // alpha stays above 1 until the end of the fade.
+            // Alpha is the remaining fraction of flash_time, falling from 1 to 0.
             color.a = _time / flash_time;
             label.color = color;
             yield return null;
