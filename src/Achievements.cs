@@ -230,16 +230,15 @@ public class AchievementController : MonoBehaviour
         }
     }
 
-    IEnumerator CheckCountTime(int time)
+    IEnumerator CheckCountTime(int time, AchievementTask task)
     {
         // The stored goal for TimeGrap is read as minutes: 5 waits 300 seconds.
         yield return new WaitForSeconds(time * 60);
 
-        // When the wait ends, every uncompleted TimeGrap achievement is completed, not only the
-        // one that started it.
+        // When the wait ends, only the achievement that started it is completed.
         foreach (var item in achievement)
         {
-            if (item.achievementType == AchievementType.TimeGrap && !item.isActive)
+            if (item == task && !item.isActive)
             {
                 item.isActive = true;
                 PlayerPrefs.SetInt(item.name + "boolActive", item.isActive ? 1 : 0);
@@ -263,7 +262,7 @@ public class AchievementController : MonoBehaviour
                 {
                     // Each matching catch starts another timer; the first to finish completes the
                     // achievement.
-                    StartCoroutine(CheckCountTime(PlayerPrefs.GetInt(item.name + "valueMAX")));
+                    StartCoroutine(CheckCountTime(PlayerPrefs.GetInt(item.name + "valueMAX"), item));
                 }
             }
         }
