@@ -140,6 +140,7 @@ public class AchievementController : MonoBehaviour
         BotController.Instance.OnEated += CheckEat;
         PlayerController.Instance.OnGrap += CheckGrap;
         PlayerController.Instance.OnTimeGrap += CheckTimeGrap;
+        PlayerController.Instance.OnDrop += bot => StopAllCoroutines();
         MainConroller.Instance.task_controller.OnComplete += CheckCountQuest;
     }
 

@@ -262,7 +262,8 @@ namespace Tests
             Assert.Equal("text Grown up progress: 4/3", play.Line("text Grown up progress"));
             Assert.Equal("button Collect Grown up", play.Line("button Collect Grown up"));
 
-            // Each timed row waits its own minutes: a two-minute row beside Strongback's minute.
+            // Each timed row waits its own minutes of carrying: a two-minute row beside Strongback's
+            // minute stays open when the carry ends after one.
             var rows = MainConroller.Instance.achievement_controller;
             var longer = new AchievementController.AchievementTask { name = "Long haul", achievementType = AchievementType.TimeGrap,
                 task_keys_values = new AchievementController.TaskKeyValuePair { task_key = "all" }, achievementAttribute = rows.achievement[7].achievementAttribute };
@@ -271,8 +272,8 @@ namespace Tests
             play.Do("goto " + Creature("Deer").name, "wait 0.2", "click Grab", "wait 61");
             Assert.Equal("button Collect Strongback", play.Line("button Collect Strongback"));
             Assert.False(longer.isActive);
-            play.Do("wait 60");
-            Assert.True(longer.isActive);
+            play.Do("click Grab", "wait 60");
+            Assert.False(longer.isActive);
 
             PlayerController.Instance.TakeDamege(1000);
             Assert.Equal("text Survivor progress: 1/1", play.Line("text Survivor progress"));
