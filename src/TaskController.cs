@@ -59,7 +59,7 @@ public class TaskController : MonoBehaviour
 				for (int i = 0; i < obj.task_key.Length; i++)
 				{
 					// The "all" key counts any kill; a bot carrying several matching keys is
-					// decremented once per match.
+					// counted once.
 					if (obj.task_key[i] == this.current_task.task_key_value.task_key || this.current_task.task_key_value.task_key == "all")
 					{
 						if (this.current_task.task_key_value.value > 0)
@@ -69,6 +69,7 @@ public class TaskController : MonoBehaviour
 								this.current_task.task_key_value.value--;
 								obj.dontDestroy = false;
 								this.Progress();
+								break;
 							}
 						}
 					}

@@ -181,8 +181,16 @@ namespace Tests
         }
 
         [Fact]
-        public void KillThemAllCountsEveryDeathAndSaveItsCreaturesDeaths()
+        public void KillsCountOnceKillThemAllEveryDeathAndSaveItsCreaturesDeaths()
         {
+            using (var play = Mission(1))
+            {
+                // On the "all" key, a creature with two keys counts once.
+                PlayerController.Instance.task_controller.current_task.task_key_value.task_key = "all";
+                Nearest("Wolf").task_key = new[] { "Wolf", "Pack" };
+                Kill(play, "Wolf");
+                Assert.Equal("text Mission progress: 1/3", Progress(play));
+            }
             using (var play = Mission(6))
             {
                 Kill(play, "Rat");
