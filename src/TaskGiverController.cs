@@ -50,10 +50,10 @@ public class TaskGiverController : MonoBehaviour
                         // carries the same key more than once.
                         if (key == quest.CurrentQuest.quest_key_value.quest_key && quest.CurrentQuest.quest_key_value.value > 0)
                         {
-                            quest.CurrentQuest.quest_key_value.value--;
                             //Убивай здесь
                             if (quest.CurrentQuest.ZoneReq && quest.Correct_zone || !quest.CurrentQuest.ZoneReq)
                             {
+                                quest.CurrentQuest.quest_key_value.value--;
                                 obj.dontDestroy = false;
                                 quest.Progress();
                             }

@@ -209,6 +209,22 @@ namespace Tests
             Assert.Equal("text Info text: Hunt 2 rats for the old owl", play.Line("text Info text"));
         }
 
+        [Fact]
+        public void ZoneQuestCountsKillsInItsZoneAndItsArrowShowsOutside()
+        {
+            using var play = new Play();
+            play.Do("click Tutorial", "wait 0.5");
+            var quests = MainConroller.Instance.quest_controller;
+            var hill = GameObject.Find("Hill 5").transform;
+            quests.QuestsList.Add(new Quest("Hunt 2 rats on the hill", TaskAction.Kill, new Quest.QuestKeyValuePair("Rat", 2), hill, 8));
+            quests.SetQuest(4);
+            Strike(play, "Rat");
+            Assert.True(quests.arrow.gameObject.activeSelf);
+            Creature("Rat").transform.position = hill.position;
+            Strike(play, "Rat");
+            Assert.Equal("text Quest progress: 1/2", play.Line("text Quest progress"));
+        }
+
         // ---- G15 achievements ----
 
         [Fact]
