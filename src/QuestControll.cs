@@ -61,7 +61,7 @@ public class QuestControll : MonoBehaviour
     {
         if (trigger.tag != "Player")
             return;
-        Correct_zone = true;
+        Correct_zone = CurrentQuest.correct_zone = true;
         // Entering the zone only completes Reach and Bring quests; other kinds just record
         // Correct_zone for the kill and eat checks.
         if (CurrentQuest.action_req != TaskAction.Reach && CurrentQuest.action_req != TaskAction.Bring)
@@ -77,6 +77,6 @@ public class QuestControll : MonoBehaviour
     void OnTriggerExit(Collider trigger)
     {
         if (trigger.tag == "Player")
-            Correct_zone = false;
+            Correct_zone = CurrentQuest.correct_zone = false;
     }
 }

@@ -142,8 +142,8 @@ public class TaskGiverController : MonoBehaviour
             return;
         }
 
-        // CurrentQuest is a copy taken on activation, so later zone or point changes on the active
-        // quest do not reach the arrow.
+        // CurrentQuest is the active quest's own data, so its zone and point changes reach the
+        // arrow.
         if (!CurrentQuest.ZoneReq)
         {
             arrow.gameObject.SetActive(false);
@@ -205,7 +205,7 @@ public class TaskGiverController : MonoBehaviour
             quest.isCurrentQuest = false;
         }
         obj.isCurrentQuest = true;
-        CurrentQuest = new Quest(obj.CurrentQuest);
+        CurrentQuest = obj.CurrentQuest;
         MainConroller.Instance.popup.Show(CurrentQuest.description);
     }
 

@@ -218,11 +218,14 @@ namespace Tests
             var hill = GameObject.Find("Hill 5").transform;
             quests.QuestsList.Add(new Quest("Hunt 2 rats on the hill", TaskAction.Kill, new Quest.QuestKeyValuePair("Rat", 2), hill, 8));
             quests.SetQuest(4);
+            // A kill away from the hill counts nothing and the arrow shows; on the hill it counts
+            // and the arrow hides.
             Strike(play, "Rat");
             Assert.True(quests.arrow.gameObject.activeSelf);
             Creature("Rat").transform.position = hill.position;
             Strike(play, "Rat");
             Assert.Equal("text Quest progress: 1/2", play.Line("text Quest progress"));
+            Assert.False(quests.arrow.gameObject.activeSelf);
         }
 
         // ---- G15 achievements ----
