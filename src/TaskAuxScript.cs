@@ -37,6 +37,7 @@ public class TaskAuxScript : MonoBehaviour
 			base.transform.position = this.positions[id].position;
 			base.GetComponent<SphereCollider>().radius = this.radiuses[id];
 			this.correct_zone = false;
+			this.arrow.gameObject.SetActive(true);
 		}
 	}
 	

@@ -257,6 +257,8 @@ namespace Tests
             Assert.False(zone.enabled);
             Assert.True(aux.correct_zone);
             Assert.False(aux.arrow.gameObject.activeSelf);
+            play.Do("click Aux zone 1");
+            Assert.True(aux.arrow.gameObject.activeSelf);
         }
 
         [Fact]
