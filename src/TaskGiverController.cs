@@ -88,10 +88,9 @@ public class TaskGiverController : MonoBehaviour
                         }
                         else if(!quest.Correct_zone)
                         {
-                            // This return leaves the whole handler, so later quests are skipped
-                            // and isAccept is not reset for this eat.
+                            // Outside the zone an eat without its key skips only this quest.
                             if(!obj.task_key.Contains(key.quest_key))
-                                return;
+                                continue;
                             key.value--;
                             if (key.value > 0)
                             {
