@@ -139,7 +139,7 @@ public class SetObjActiveOnLevel : MonoBehaviour
                         obj.transform.position = point;
                         int angle = i % 2 != 0 ? UnityEngine.Random.Range(90, 180) : UnityEngine.Random.Range(270, 359);
                         Debug.Log(angle);
-                        obj.transform.rotation = new Quaternion(0, 1, 0, angle * Mathf.Deg2Rad);
+                        obj.transform.rotation = Quaternion.Euler(0, angle, 0);
                         // Strips the NPC behaviour and interaction children so the placed copies
                         // stay static.
                         DestroyImmediate(obj.GetComponent<NPCBehaviour>());
