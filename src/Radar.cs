@@ -71,6 +71,7 @@ public class Radar: MonoBehaviour {
         int counter = 2;
         foreach (NPCBehaviour npc in npces)
         {
+            if (counter >= botColor.Length) break;
             Vector3 dist = npc.transform.position - playerTransform.position;
             // 4950 is a squared distance, about 70.4 units.
             if (dist.sqrMagnitude < 4950)
@@ -116,6 +117,7 @@ public class Radar: MonoBehaviour {
             foreach (Transform trans in AddedNpc)
             {
 
+                if (counter >= botColor.Length) break;
                 Vector3 dist = trans.position - playerTransform.position;
                 if (dist.sqrMagnitude < 4950)
                 {

@@ -223,6 +223,8 @@ namespace Tests
             Assert.False(Shows(play, $"image Friend {rat.name}: blip, fill 1.00, {Green}"));
             play.Do("axis 1 0", "wait 1", "axis 0 0");
             Assert.Equal(Player.transform.eulerAngles.y, MainConroller.Instance.radar.transform.eulerAngles.z, 1);
+            // More creatures than blips: the rest go undrawn.
+            Assert.DoesNotContain("Exception", Play.Capture(() => play.Do(Enumerable.Repeat("key T", 40).Prepend("goto Camp").Append("wait 0.1").ToArray()), error: true));
         }
 
         [Fact]
