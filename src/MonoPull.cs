@@ -61,9 +61,9 @@ public class MonoPull : MonoBehaviour {
 
     public GameObject Pop(string key) {
 
-        // The first free node is reused; when there is none, Extend adds a new copy of the
-        // template.
-        PullNode node = hash[key].Find(x => !x.active);
+        // The first free node whose object is not destroyed is reused; when there is none, Extend
+        // adds a new copy of the template.
+        PullNode node = hash[key].Find(x => !x.active && x.obj != null);
 
         if (node == null || node.obj == null) {
             node = Extend(key);

@@ -71,6 +71,14 @@ namespace Tests
             play.Do("goto Rat nest", "wait 0.1");
             Assert.Equal(copies, rats.childCount);
             Assert.Equal(3, inNest.Count(r => r.activeSelf));
+
+            // A free rat destroyed in the pool is passed over, not copied anew on each pop.
+            play.Do("goto Camp", "wait 0.1");
+            Object.Destroy(inNest[0]);
+            play.Do("wait 0.1");
+            copies = rats.childCount;
+            play.Do("goto Rat nest", "wait 0.1");
+            Assert.Equal(copies, rats.childCount);
         }
 
         [Fact]
