@@ -201,7 +201,7 @@ public class BotController : MonoBehaviour
          var list = new List<NPCBehaviour>();
         foreach (var item in all_inited_npc)
         {
-            if (item.pull_key == key && !item.NPC.Dead)
+            if (item.pull_key == key && !item.NPC.Dead && item.obj.activeSelf)
             {
                 list.Add(item.NPC);
             }

@@ -152,6 +152,7 @@ namespace Tests
             Assert.Equal((60, 100, 95), (Stat(StatType.hunger), Stat(StatType.energy), Stat(StatType.health)));
             Assert.Contains(": 生命值 +10 \\n 食物 +10", play.Screen());
             Assert.False(berry.gameObject.activeSelf);
+            Assert.True(BotController.Instance.FindWithKey("Berry").gameObject.activeSelf);
             Assert.Null(play.Line("button Eat"));
 
             play.Do("goto Lake water", "wait 0.1");
