@@ -192,7 +192,7 @@ public class AntController : MonoBehaviour
         {
             if (n.pull_key == key)
             {
-                if (!n.NPC.Dead)
+                if (!n.NPC.Dead && n.obj.activeSelf)
                 {
                     ls.Add(n.NPC);
                 }

@@ -49,6 +49,14 @@ namespace Tests
             Assert.All(ants.objects_spawned, n => Assert.InRange((n.position - player).sqrMagnitude, 0, 10000));
             Assert.Equal(4, Play.Find<Transform>("Pull").Find("Ant").childCount);
             Assert.Equal(10, ant.HP);
+
+            // A fourth ant, despawned and not reused, is no live ant to find.
+            play.Do("menu Ants Spawn");
+            var fourth = ants.GetSpawnedObjects().Last();
+            play.Do("goto Mission zone", "wait 4");
+            Assert.False(fourth.gameObject.activeSelf);
+            Player.position = fourth.transform.position;
+            Assert.True(ants.FindWithKey("Ant").gameObject.activeSelf);
         }
 
         [Fact]
