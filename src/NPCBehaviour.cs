@@ -157,7 +157,6 @@ public class NPCBehaviour : Food , IInterractable {
 
         // Clears any running timers first so a repeated Init does not stack range checks.
         StopAllCoroutines();
-        StartCoroutine("cr_StateTimer");
         StartCoroutine("cr_CheckRange");
 
         SetState(States.Idle);

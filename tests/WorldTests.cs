@@ -140,6 +140,18 @@ namespace Tests
             Player.position = guard.transform.position + Vector3.forward * 30;
             play.Do("wait 1.1");
             Assert.Equal(NPCBehaviour.States.Idle, guard.state);
+
+            // A deer left alone holds each idle or walk state for at least its 2 s.
+            play.Do("goto Mission zone");
+            var deer = BotController.Instance.Spawn("Deer");
+            deer.transform.position = Player.position;
+            var changes = new System.Collections.Generic.List<float>();
+            for (var (i, last) = (0, deer.state); i < 600; i++, last = deer.state)
+            {
+                play.Do("wait 0.1");
+                if (deer.state != last) changes.Add(Time.time);
+            }
+            Assert.All(changes.Skip(1).Zip(changes), p => Assert.InRange(p.First - p.Second, 1.9f, 60));
         }
 
         [Fact]
