@@ -46,20 +46,13 @@ public class PlayerStats
     public int this[StatType type]
     {
         get { return current_values[type]; }
-        // Clamps to 0..max. With three separate checks, health, hunger and energy raise
-        // OnValueChanged three times per set, and damage, armor and regenHp twice.
+        // Clamps to 0..max and raises OnValueChanged once.
         set
         {
             int clamped = Mathf.Clamp(value, 0, max_values[type]);
 
             current_values[type] = clamped;
-            if (OnValueChanged != null && type != StatType.damage)
-                OnValueChanged(type, clamped);
-
-            if (OnValueChanged != null && type != StatType.armor)
-                OnValueChanged(type, clamped);
-
-            if (OnValueChanged != null && type != StatType.regenHp)
+            if (OnValueChanged != null)
                 OnValueChanged(type, clamped);
         }
     }

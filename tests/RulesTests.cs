@@ -66,6 +66,7 @@ namespace Tests
             var seen = new List<(StatType, int)>();
             stats.OnValueChanged += (t, v) => seen.Add((t, v));
             stats[StatType.health] = 8;
+            Assert.Equal(new[] { (StatType.health, 8) }, seen);
             stats.AddValue(StatType.health, 5);
             Assert.Equal(10, stats[StatType.health]);
             stats.AddValue(StatType.health, -20);
