@@ -326,6 +326,7 @@ public class AntController : MonoBehaviour
                     key = default_key;
                     return SL.GetRandomPosition(default_layer_mask);
                 }
+                result_x = false;
                 continue;
             }
 

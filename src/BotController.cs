@@ -334,6 +334,7 @@ public class BotController : MonoBehaviour
                     key = default_key;
                     return SL.GetRandomPosition(default_layer_mask);
                 }
+                inRadius = false;
                 continue;
             }
 

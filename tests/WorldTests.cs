@@ -60,6 +60,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AtTheMeadowsEdgeBothSpawnersStillPutCreaturesAroundThePlayer()
+        {
+            using var play = new Play("game");
+            Player.position = new Vector3(160, 0, 0);
+            var spots = new System.Collections.Generic.List<Vector3>();
+            BotController.Instance.OnSpawn += n => spots.Add(n.transform.position);
+            AntController.Instance.OnSpawn += n => spots.Add(n.transform.position);
+            play.Do(Enumerable.Repeat("key T", 20).ToArray());
+            // Within the ring's 60 and the 40 wide tile its ray hit.
+            Assert.All(spots, s => Assert.InRange(Flat(s, Player.position), 0, 117));
+        }
+
+        [Fact]
         public void SpawnZoneFillsFromThePoolOnEntryAndHandsItBackOnExit()
         {
             using var play = new Play("game");
