@@ -31,11 +31,11 @@ public class FlyingNeutralController : MonoBehaviour {
     void Init() {
         if (instance == null)
             instance = this;
-        // Every instance reads its points from the first instance's transform, not its own.
-        TargetPoint = instance.transform.Find("TargetPoint").transform.position;
-        RangeMin = instance.transform.Find("RangeMin").GetComponent<SphereCollider>();
-        RangeMax = instance.transform.Find("RangeMax").GetComponent<SphereCollider>();
-        HeightLimits = instance.transform.Find("HeightLimits").GetComponent<BoxCollider>();
+        // Each instance reads its points from its own transform.
+        TargetPoint = transform.Find("TargetPoint").transform.position;
+        RangeMin = transform.Find("RangeMin").GetComponent<SphereCollider>();
+        RangeMax = transform.Find("RangeMax").GetComponent<SphereCollider>();
+        HeightLimits = transform.Find("HeightLimits").GetComponent<BoxCollider>();
         float RangesDistance = RangeMax.radius - RangeMin.radius;
         // The integer overload of Random.Range excludes its maximum, so the start angle is a whole
         // degree from 0 to 358.

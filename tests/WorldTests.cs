@@ -201,6 +201,13 @@ namespace Tests
             Assert.All(distances, d => Assert.InRange(d, 9.99f, 20.01f));
             Assert.True(distances.Max() - distances.Min() > 1);
             Assert.Equal(10, seen.Select(d => Math.Round(Angle(d), 1)).Distinct().Count());
+
+            // A second flock keeps to its own ranges.
+            var other = Object.Instantiate(flock.gameObject).transform;
+            other.Find("RangeMin").GetComponent<SphereCollider>().radius = 30;
+            other.Find("RangeMax").GetComponent<SphereCollider>().radius = 40;
+            play.Do("wait 0.5");
+            Assert.InRange(Flat(other.Find("Bird").position, other.position), 29.99f, 40.01f);
         }
 
         [Fact]
