@@ -504,13 +504,13 @@ public event Action<NPCBehaviour> OnAttackEnemy;
         if (motion_value > 0)
         {
             motion_speed = motion_value * base_speed * speed_multipler;
-            inertia.y = motionSpeed;
+            inertia.y = motion_speed;
         }
         if (motion_value < 0)
         {
             // Reversing uses back_speed and ignores speed_multipler.
             motion_speed = motion_value * back_speed;
-            inertia.y = motionSpeed;
+            inertia.y = motion_speed;
         }
         inertia.y = CalculateMotionInertia(inertia.y, inertiaCoefficient);
         Motion();
