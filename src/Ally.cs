@@ -90,7 +90,7 @@ public class Ally : MonoBehaviour, IInterractable
         Quaternion target_rotation = Quaternion.LookRotation(target.position - transform.position);
         // Keeps only yaw so the ally never tilts toward a target above or below it.
         target_rotation = Quaternion.Euler(0, target_rotation.eulerAngles.y, 0);
-        transform.rotation = Quaternion.Slerp(transform.rotation, target_rotation, Time.fixedDeltaTime * rotation_speed);
+        transform.rotation = Quaternion.Slerp(transform.rotation, target_rotation, Time.deltaTime * rotation_speed);
         transform.rotation = Quaternion.Euler(0, transform.eulerAngles.y, 0);
 
     }
