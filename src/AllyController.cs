@@ -46,7 +46,8 @@ public class AllyController : MonoBehaviour
         if (tamedAllies != null)
             for (int j = 0; j < tamedAllies.Length; j++)
             {
-                allies[tamedAllies[j]].AddToHerd();
+                if (!allies[tamedAllies[j]].ally)
+                    allies[tamedAllies[j]].AddToHerd();
             }
 
         List<Ally> childs = new List<Ally>();
