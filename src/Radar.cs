@@ -65,6 +65,7 @@ public class Radar: MonoBehaviour {
         // Drops quest NPCs whose objects have been destroyed.
         questNPCes.RemoveAll(npc => npc == null);
         npces.AddRange(questNPCes);
+        npces.RemoveAll(npc => !npc.gameObject.activeSelf);
 
 
         //Radar/Quest NPCES graphics switch
