@@ -239,7 +239,7 @@ namespace Tests
             using (var play = Mission(9))
             {
                 var deer = Nearest("Deer", true);
-                play.Do("goto " + deer.name, "wait 0.2", "click Grab", "wait 0.2", "click Grab", "wait 0.2", "goto Clearing", "wait 2");
+                play.Do("goto " + deer.name, "wait 0.2", "click Grab", "wait 0.2", "goto Orchard", "click Grab", "wait 0.2", "goto Clearing", "wait 2");
                 Assert.False(WinShown);
                 play.Do("goto " + deer.name, "wait 0.2", "click Grab", "wait 0.2", "goto Clearing", "wait 1.7");
                 Assert.True(WinShown);

@@ -196,7 +196,7 @@ namespace Tests
                 play.Do("click Eat", "wait 2");
                 Assert.Equal("text Reward: 60", play.Line("text Reward"));
                 Assert.Null(play.Line("text Quest text"));
-                play.Do("click Continue");
+                play.Do("click Continue", "wait 0.1");
             }
 
             quests.SetQuest(0);
