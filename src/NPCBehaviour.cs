@@ -129,11 +129,12 @@ public class NPCBehaviour : Food , IInterractable {
     }
 
     /// <summary>
-    /// Resets hp to max_hp on every call. A creature whose interactable type is already Eat stops
-    /// here as plain food, with no coroutines or animator set up.
+    /// Resets hp to max_hp and clears isDead on every call. A creature whose interactable type is
+    /// already Eat stops here as plain food, with no coroutines or animator set up.
     /// </summary>
     public void Init() {
         hp = max_hp;
+        isDead = false;
         player = PlayerController.Instance;
         if (obj_interractable_type == InterractableType.Eat)
         {

@@ -319,6 +319,14 @@ namespace Tests
             Assert.False(deer.isDead);
             Assert.Equal("button Attack disabled", play.Line("button Attack"));
             Assert.Equal((230, 60), (StaticData.GoldCurrent, StaticData.ExpCurrent));
+
+            // Killed, eaten and spawned again, the rat is alive, no corpse to carry.
+            deer.transform.position += new Vector3(50, 0, 0);
+            rat.transform.position = Player.transform.position;
+            play.Do("click Grab", "wait 0.1", "click Attack", "wait 0.1", "click Eat", "wait 0.1");
+            Assert.Same(rat, Spawn(play, "Rat"));
+            play.Do("click Grab");
+            Assert.False(rat.isGrap);
         }
 
         [Fact]
