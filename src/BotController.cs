@@ -105,7 +105,7 @@ public class BotController : MonoBehaviour
         // The wait is the filled fraction of the cap in seconds: 5 of 20 spawned waits 0.25 s, so
         // an empty field respawns at once and a full one waits one second. A max_objects of zero
         // divides by zero.
-        respawn_cd = (float)objects_spawned.Count / (float)max_objects;
+        respawn_cd = (float)objects_spawned.Count / max_objects;
         var spawn_cd = new WaitForSeconds(respawn_cd);
         yield return spawn_cd;
 

@@ -336,7 +336,7 @@ public class NPCBehaviour : Food , IInterractable {
         else {
             if (hit_snd != string.Empty) { Sounder.Instance.Play(hit_snd); }
             // For example, 30 of 40 hp shows 0.75.
-            indicator.value = (float)hp / (float)max_hp;
+            indicator.value = (float)hp / max_hp;
             ToBattleState();
         }
 

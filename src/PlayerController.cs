@@ -567,7 +567,7 @@ public event Action<NPCBehaviour> OnAttackEnemy;
         if (type == StatType.armor || type == StatType.damage || type == StatType.regenHp) return;
         // Only health, hunger and energy have gauges. Any other stat type passed here would throw
         // KeyNotFoundException, which is why they return early.
-        indicators[type].Value = (float)val / (float)stats.GetMaxValue(type);
+        indicators[type].Value = (float)val / stats.GetMaxValue(type);
     }
     IEnumerator cr_RegenHPConsume()
     {

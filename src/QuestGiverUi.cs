@@ -25,7 +25,7 @@ public class QuestGiverUi : MonoBehaviour
     {
         progress.text = string.Format("{0}/{1}", now.ToString(), req.ToString());
         // A req of zero gives NaN or infinity here.
-        sliderComplete.value = (float)now / (float)req;
+        sliderComplete.value = (float)now / req;
     }
 
     public void HideProgress() 

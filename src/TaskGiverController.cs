@@ -167,12 +167,12 @@ public class TaskGiverController : MonoBehaviour
 
     public void SetQuest(int ID)
     {
-        GameObject GetQuest = Instantiate(PrfQuest) as GameObject;
+        GameObject GetQuest = Instantiate(PrfQuest);
         GetQuest.transform.SetParent(gameObject.transform);
         var GetController = GetQuest.GetComponent<QuestControll>();
         GetController.CurrentQuest = new Quest(QuestsList[ID]);
 
-        var GetGui = Instantiate(PrfQuestGui) as GameObject;
+        var GetGui = Instantiate(PrfQuestGui);
         GetGui.transform.SetParent(QuestsGui.transform);
         GetGui.transform.localScale = Vector3.one;
         GetGui.transform.localPosition = Vector3.zero;

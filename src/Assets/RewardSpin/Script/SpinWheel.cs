@@ -81,11 +81,11 @@ namespace Assets.RewardSpin.Script
                
                 // Example: speed 2, randomTime 2, item 3 at 45 degrees gives 2*360*2 + 135 = 1575
                 // degrees.
-                float maxAngle = (float)RewardSpinScript.instance.spinWheelSetup.speed * 360 * (float)randomTime + (itemNumber * anglePerItem);
+                float maxAngle = (float)RewardSpinScript.instance.spinWheelSetup.speed * 360 * randomTime + (itemNumber * anglePerItem);
 
                 if(gameObject.activeInHierarchy)
                 {
-                    Debug.Log("randomTime 2: " + (5.0f *(float)randomTime));
+                    Debug.Log("randomTime 2: " + (5.0f * randomTime));
                 }
 
                 StartCoroutine (SpinTheWheel ((5.0f * randomTime), maxAngle));
