@@ -103,8 +103,7 @@ public class AntController : MonoBehaviour
             // of 20 it is 0.25 s, at max_objects it is 1 s. max_objects of 0 divides by zero and
             // yields NaN or infinity.
             respawn_cd = objects_spawned.Count / (float)max_objects;
-            WaitForSeconds wfs = new WaitForSeconds(respawn_cd);
-            yield return wfs;
+            yield return new WaitForSeconds(respawn_cd);
             // ReturnInPull removes from objects_spawned inside this index loop, so the element
             // after a removed one shifts into slot i and is not checked until the next cycle.
             for (int i = 0; i< objects_spawned.Count; i++)
@@ -214,7 +213,6 @@ public class AntController : MonoBehaviour
     }
     bool isMinDistanceWithPlayer(NPCBehaviour npc, string key)
     {
-        bool is_min_distance = false;
         var distances_to_player = new List<float>();
         var key_list = GetNPCWithNeededKey(key);
         foreach(var g in key_list)
@@ -225,13 +223,7 @@ public class AntController : MonoBehaviour
         // are measured twice in one frame.
         var distance_min = Mathf.Min(distances_to_player.ToArray());
 
-        if(distance_min == Vector3.Distance(npc.transform.position, player.position))
-        {
-            is_min_distance = true;
-            return is_min_distance;
-        }
-        
-        return is_min_distance;
+        return distance_min == Vector3.Distance(npc.transform.position, player.position);
     }
 
     public void OnNPCEaten(Food sender)
@@ -359,8 +351,7 @@ public class AntController : MonoBehaviour
     }
     Vector3 GetDefaultPosition()
     {
-        Vector3 position = Vector3.zero;
-        return position;
+        return Vector3.zero;
     }
 
     SpawnedLayers GetRndObject()

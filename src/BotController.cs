@@ -106,8 +106,7 @@ public class BotController : MonoBehaviour
         // an empty field respawns at once and a full one waits one second. A max_objects of zero
         // divides by zero.
         respawn_cd = (float)objects_spawned.Count / max_objects;
-        var spawn_cd = new WaitForSeconds(respawn_cd);
-        yield return spawn_cd;
+        yield return new WaitForSeconds(respawn_cd);
 
         // Removing while walking forward skips the node that slides into the freed index; it is
         // picked up on a later pass.
@@ -228,9 +227,7 @@ public class BotController : MonoBehaviour
     /// </summary>
     private bool isMinDistanceWithPlayer(NPCBehaviour npc, string key)
     {
-        bool result = false;
         List<float> sqrFloatList = new List<float>();
-        int npcIndex = 0;
         List<NPCBehaviour> npcList = GetNPCWithNeededKey(key);
         foreach (var item in npcList)
         {
@@ -238,9 +235,7 @@ public class BotController : MonoBehaviour
         }
 
         float min = Mathf.Min(sqrFloatList.ToArray());
-        result = min == Vector3.Distance(npc.transform.position, player.position);
-
-        return result;
+        return min == Vector3.Distance(npc.transform.position, player.position);
     }
 
     /// <summary>
@@ -367,9 +362,7 @@ public class BotController : MonoBehaviour
 
     Vector3 GetDefaultPosition()
     {
-        Vector3 aux = Vector3.zero;
-
-        return aux;
+        return Vector3.zero;
     }
 
     SpawnedLayers GetRndObject()

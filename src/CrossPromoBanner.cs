@@ -76,8 +76,7 @@ public class CrossPromoBanner : MonoBehaviour
 
 		yield return new WaitForSeconds(delay>0?delay:0.15f);
 
-		string serverUrl = string.Empty;
-		serverUrl += string.Format(bannerServerURL,GetCompanyName(),os);
+		string serverUrl = string.Format(bannerServerURL,GetCompanyName(),os);
 
 		WWW www1 = new WWW(serverUrl);
 		yield return www1;

@@ -10,7 +10,6 @@ public class Food : MonoBehaviour, IInterractable
     public virtual void Drink()
     {
         int ener = 0;
-        int hun = 0;
         foreach (var item in values)
         {
             if (item.type == StatType.energy)

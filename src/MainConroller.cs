@@ -188,8 +188,6 @@ public class MainConroller : MonoBehaviour {
         gold.text = StaticData.GoldCurrent.ToString();
 
         Debug.Log(StaticData.GoldCurrent);
-
-        int comlpetedValue = PlayerPrefs.GetInt("TutorialCompleted", 0);
     }
 
     /// <summary>

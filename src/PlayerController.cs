@@ -243,8 +243,7 @@ public event Action<NPCBehaviour> OnAttackEnemy;
             attack_button.button.interactable = false;
             attack_button.fill.enabled = true;
             Grab.enabled = false;
-            Vector3 newPosition = GrapTarget.gameObject.transform.position;
-            Grab.gameObject.transform.position = new Vector3(newPosition.x, newPosition.y, newPosition.z);
+            Grab.gameObject.transform.position = GrapTarget.gameObject.transform.position;
             Grab.gameObject.transform.parent = GrapTarget.gameObject.transform;
             StartCoroutine(cr_OnTime(Grab));
             Debug.Log("Взял: " + Grab.name);
@@ -484,8 +483,7 @@ public event Action<NPCBehaviour> OnAttackEnemy;
 
     private void Rotation()
     {
-        float direction = 0f;
-        direction = joystic_value.x;
+        float direction = joystic_value.x;
         // Stick input within ±0.5 is ignored. Above that, 0.3 is taken off, so turning runs from
         // 0.2 to 0.7 of rotation_speed.
         if ((direction != 0) && (Mathf.Abs(direction) > 0.5))

@@ -69,23 +69,18 @@ public class SpawnLocations : MonoBehaviour
     public Vector3 GetRandomPosition(LayerMask layer)
     {
 
-
-        Vector3 position = Vector3.zero;
         // The layer must be a key and have at least one bounds entry; Random.Range with max 0
         // returns 0 and indexing an empty list throws.
         int rand = Random.Range(0, DictBounds[layer].Count);
         Bounds bounds = DictBounds[layer][rand];
-        position = GetRandomPositionInBounds(bounds);
-        return position;
+        return GetRandomPositionInBounds(bounds);
     }
     public Vector3 GetRandomPositionInBounds(Bounds bounds)
     {
-        Vector3 position = Vector3.zero;
         float x = Random.Range(bounds.min.x, bounds.max.x);
         float y = Random.Range(bounds.min.y, bounds.max.y);
         float z = Random.Range(bounds.min.z, bounds.max.z);
-        position = new Vector3(x, y, z);
-        return position;
+        return new Vector3(x, y, z);
     }
     public bool ContainsLayer(int Layer)
     {
