@@ -152,8 +152,8 @@ public class MainConroller : MonoBehaviour {
 
         achievement_controller.Init();
 
-        // On mission 30 the next-mission button is disabled, since there is no level after it.
-        if(StaticData.MissionLevel == 30) {
+        // On the last mission the next-mission button is disabled, since there is no level after it.
+        if(StaticData.MissionLevel == StaticData.MaxLevel) {
             next.interactable = false;
         }
         task_controller.SetTask(StaticData.MissionLevel);

@@ -45,7 +45,7 @@ public class MenuController : MonoBehaviour {
     /// Количество уровней
     /// </summary>
     [Header("CountLevels = StaticData.Maxlevel")]
-    public int CountLevels = 30;
+    public int CountLevels = StaticData.MaxLevel;
     /// <summary>
     /// Количество кнопок в 1 блоке (влезает. Можно просто посчитать, если одну НЕ ПЕРЕРАСТЯНУТЬ).
     /// </summary>
