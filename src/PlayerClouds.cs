@@ -17,10 +17,10 @@ public class PlayerClouds : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-        var transform = MainConroller.Instance.player.transform.position;
+        var playerPosition = MainConroller.Instance.player.transform.position;
 
         // At exactly y = 70 neither branch runs, so the clouds keep whatever state they are in.
-        if (transform.y < 70 && clouds.isPlaying)
+        if (playerPosition.y < 70 && clouds.isPlaying)
         {
             clouds.Stop(true);
         } else if (MainConroller.Instance.player.transform.position.y > 70 && clouds.isStopped)

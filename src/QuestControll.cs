@@ -47,10 +47,10 @@ public class QuestControll : MonoBehaviour
     /// </summary>
     public void Progress()
     {
-        int now = CurrentQuest.TotalReq;
-        CurrentQuest.QuestGiverUi.SetProgress(total_req - now, total_req);
+        int remaining = CurrentQuest.TotalReq;
+        CurrentQuest.QuestGiverUi.SetProgress(total_req - remaining, total_req);
         // With no OnComplete subscriber the quest is never flagged completed, even at zero.
-        if (now == 0 && OnComplete != null)
+        if (remaining == 0 && OnComplete != null)
         {
             OnComplete(this);
             isComleted = true;

@@ -38,9 +38,9 @@ public class Radar: MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-        a = playerTransform.transform.rotation.eulerAngles.y;
+        angle = playerTransform.transform.rotation.eulerAngles.y;
         // Turns the radar with the player's yaw.
-        transform.rotation = Quaternion.Euler(0, 0, a);
+        transform.rotation = Quaternion.Euler(0, 0, angle);
 
 
         // Hides every blip first. Only the slots reused below get a colour this frame.
@@ -104,7 +104,7 @@ public class Radar: MonoBehaviour {
             {
                 botColor[counter].color = calpha;
             }
-            a = playerTransform.rotation.eulerAngles.y;
+            angle = playerTransform.rotation.eulerAngles.y;
 
             // World x/z map to the blip's local x/y at one unit each, inside the rotated radar.
             radarObjects[counter].transform.localPosition = new Vector3(dist.x, dist.z, 0);
@@ -132,7 +132,7 @@ public class Radar: MonoBehaviour {
                     botColor[counter].color = calpha;
                     botColor[counter].name = string.Format("Clear");
                     }
-                a = playerTransform.rotation.eulerAngles.y;
+                angle = playerTransform.rotation.eulerAngles.y;
 
                 radarObjects[counter].transform.localPosition = new Vector3(dist.x, dist.z, 0);
 
@@ -143,7 +143,7 @@ public class Radar: MonoBehaviour {
     Color calpha;
     float x;
     float y;
-    float a;
+    float angle;
     Image[] botColor;
 
     /// <summary>

@@ -363,9 +363,9 @@ public class TaskController : MonoBehaviour
 	public void Progress()
 	{
 		// Completion fires when the remaining count reaches 0.
-		int i = this.current_task.TotalReq;
-		this.task_box.SetProgress(this.total_req - i, this.total_req);
-		if (i == 0 && this.OnComplete != null)
+		int remaining = this.current_task.TotalReq;
+		this.task_box.SetProgress(this.total_req - remaining, this.total_req);
+		if (remaining == 0 && this.OnComplete != null)
 		{
 			this.OnComplete();
 		}
