@@ -3,9 +3,6 @@ using UnityEngine;
 public class AchievementQuestFind : MonoBehaviour
 {
     public AchievementController achievementController;
-	public AchievementQuestFind()
-	{
-	}
 
     /// <summary>
     /// Only colliders tagged "Player" report the find.

@@ -20,10 +20,6 @@ public class AchievementController : MonoBehaviour
     public GameObject achievementsPanel;
 
     public PopupInfo newAchievementsPanel;
-	
-	public AchievementController()
-	{
-	}
 
 	[ContextMenu("Clear")]
     public void Clear()
@@ -49,10 +45,6 @@ public class AchievementController : MonoBehaviour
         /// </summary>
         public bool isActive;
         public bool isGetReward;
-
-		public AchievementTask()
-		{
-		}
     }
 
     public void Init()
@@ -158,10 +150,6 @@ public class AchievementController : MonoBehaviour
         /// For counted types this is the remaining amount, not the goal.
         /// </summary>
         public int value;
-		
-		public TaskKeyValuePair()
-		{
-		}
     }
 
 
