@@ -6,8 +6,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The player and the creatures on the game scene (jobs G2 to G9, G19 to G21): each job through
-    /// the host's commands, then the rules they rest on.
+    /// The player and the creatures on the game scene: each job through the host's commands, then the
+    /// rules they rest on.
     /// </summary>
     public class PlayerTests
     {

@@ -36,7 +36,7 @@ namespace Tests
                 play.Do("click Cancel", "goto Main", "wait 0.2", "goto Quest giver", "wait 0.2");
         }
 
-        // ---- G10 allies ----
+        // ---- allies ----
 
         [Fact]
         public void TamedAllyFollowsFightsThePlayersTargetAndComesBack()
@@ -135,7 +135,7 @@ namespace Tests
             Assert.Equal("text Info text: Hunt a deer with your herd", play.Line("text Info text"));
         }
 
-        // ---- G14 quests ----
+        // ---- quests ----
 
         [Fact]
         public void QuestIsOfferedAcceptedCountedAndRewarded()
@@ -228,7 +228,7 @@ namespace Tests
             Assert.False(quests.arrow.gameObject.activeSelf);
         }
 
-        // ---- G15 achievements ----
+        // ---- achievements ----
 
         [Fact]
         public void AchievementsCountCompleteAndPayOnceAcrossRuns()
@@ -300,7 +300,7 @@ namespace Tests
             Assert.Equal(1, PlayerPrefs.GetInt("SurvivorboolActive"));
         }
 
-        // ---- G16 upgrades, G17 statistics ----
+        // ---- upgrades, statistics ----
 
         [Fact]
         public void UpgradeSpendsItsPriceRaisesRefillsAndRedraws()

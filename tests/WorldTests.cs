@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
     /// <summary>
-    /// The world pieces as the game scene places them (G25) and the editor's context menus (G29).
+    /// The world pieces as the game scene places them and the editor's context menus.
     /// </summary>
     public class WorldTests
     {
