@@ -261,7 +261,7 @@ namespace Tests
             var time = new DateTime(2021, 3, 4, 5, 6, 7, DateTimeKind.Utc);
             using var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             int port = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
-            _ = System.Threading.Tasks.Task.Run(async () =>
+            new Thread(() =>
             {
                 var answer = new byte[48];
                 uint seconds = (uint)(time - new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
@@ -270,12 +270,13 @@ namespace Tests
                 {
                     while (true)
                     {
-                        var request = await udp.ReceiveAsync();
-                        await udp.SendAsync(answer, answer.Length, request.RemoteEndPoint);
+                        var remote = new IPEndPoint(IPAddress.Any, 0);
+                        udp.Receive(ref remote);
+                        udp.Send(answer, answer.Length, remote);
                     }
                 }
                 catch (Exception) { }
-            });
+            }) { IsBackground = true }.Start();
             WithSetting("TIME_SERVER", "127.0.0.1:" + port, () =>
             {
                 using var play = new Play();

@@ -1,9 +1,9 @@
 // Stand-in for the network-time plug-in (Assets.UTime): asks an SNTP server, whose address the
-// setting TIME_SERVER gives (host or host:port, port 123 by default), and answers on the main
-// thread in a later frame.
+// setting TIME_SERVER gives (host or host:port, port 123 by default), on a thread of its own, and
+// answers on the main thread in a later frame.
 using System;
 using System.Net.Sockets;
-using System.Threading.Tasks;
+using System.Threading;
 using UnityEngine;
 
 namespace Assets.UTime
@@ -14,7 +14,7 @@ namespace Assets.UTime
 
         public static void GetUtcTimeAsync(Action<bool, string, DateTime> callback)
         {
-            Task.Run(() =>
+            Run(() =>
             {
                 try
                 {
@@ -30,7 +30,7 @@ namespace Assets.UTime
 
         public static void HasConnection(Action<bool> callback)
         {
-            Task.Run(() =>
+            Run(() =>
             {
                 bool ok;
                 try { Query(); ok = true; }
@@ -38,6 +38,11 @@ namespace Assets.UTime
                 Engine.posted.Enqueue(() => callback(ok));
             });
         }
+
+        /// <summary>
+        /// A query waits for its answer on a thread of its own, not one the thread pool may be short of.
+        /// </summary>
+        static void Run(Action query) => new Thread(() => query()) { IsBackground = true }.Start();
 
         /// <summary>
         /// One SNTP request; the answer's transmit time is seconds since 1900 at byte 40.
