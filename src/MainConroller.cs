@@ -152,7 +152,8 @@ public class MainConroller : MonoBehaviour {
 
         achievement_controller.Init();
 
-        // On the last mission the next-mission button is disabled, since there is no level after it.
+        // On the last mission the next-mission button is disabled, since there is no level after
+        // it.
         if(StaticData.MissionLevel == StaticData.MaxLevel) {
             next.interactable = false;
         }

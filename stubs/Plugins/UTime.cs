@@ -40,7 +40,8 @@ namespace Assets.UTime
         }
 
         /// <summary>
-        /// A query waits for its answer on a thread of its own, not one the thread pool may be short of.
+        /// A query waits for its answer on a thread of its own, not one the thread pool may be short
+        /// of.
         /// </summary>
         static void Run(Action query) => new Thread(() => query()) { IsBackground = true }.Start();
 
